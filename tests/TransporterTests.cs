@@ -1,16 +1,39 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp;
 using Volo.Abp.Domain;
 using Volo.Abp.Modularity;
 using Xunit;
+using Zalvotia.Ics.Transporter.EntityFrameworkCore;
+using Zalvotia.Ics.Transporter.Infos;
+using Zalvotia.Ics.Transporter.Records;
 
 namespace Zalvotia.Ics.Transporter.Tests
 {
     public class TransporterTests
     {
+        private static async Task<IAbpApplicationWithInternalServiceProvider> StartAsync<TModule>() where TModule : IAbpModule
+        {
+            var app = await AbpApplicationFactory.CreateAsync<TModule>(options =>
+            {
+                options.Configuration.CommandLineArgs = new[] { "--Abp:Telemetry:IsEnabled=false" };
+                options.Services.AddDbContext<TransporterDbContext>(db => db.UseSqlite("Data Source=:memory:"));
+            });
+            await app.InitializeAsync();
+            var dbContext = app.ServiceProvider.GetRequiredService<TransporterDbContext>();
+            await dbContext.Database.OpenConnectionAsync();
+            await dbContext.Database.EnsureCreatedAsync();
+            return app;
+        }
+
+        private static TransporterTruck NewTruck(string deviceNo)
+        {
+            return new TransporterTruck(Guid.NewGuid(), null, "Truck " + deviceNo, deviceNo, "Driver", "123", 30, null);
+        }
+
         [Fact]
         public async Task Domain_module_starts_with_its_dependencies()
         {
@@ -22,6 +45,83 @@ namespace Zalvotia.Ics.Transporter.Tests
             Assert.Contains(typeof(TransporterDomainSharedModule), modules);
             Assert.Contains(typeof(AbpDddDomainModule), modules);
             await app.ShutdownAsync();
+        }
+
+        [Fact]
+        public async Task Truck_is_resolved_by_device_number_and_unknown_number_gives_null()
+        {
+            using var app = await StartAsync<TransporterEntityFrameworkCoreModule>();
+            var trucks = app.ServiceProvider.GetRequiredService<ITransporterTruckRepository>();
+            await trucks.InsertAsync(NewTruck("A"));
+            var truck = await trucks.InsertAsync(NewTruck("B"));
+
+            Assert.Equal(truck.Id, (await trucks.GetAsync("B")).Id);
+            Assert.Null(await trucks.GetAsync("C"));
+        }
+
+        [Fact]
+        public async Task Changed_device_number_is_served_from_cache_until_removed()
+        {
+            using var app = await StartAsync<TransporterEntityFrameworkCoreModule>();
+            var trucks = app.ServiceProvider.GetRequiredService<ITransporterTruckRepository>();
+            var truck = await trucks.InsertAsync(NewTruck("A"));
+            await trucks.GetAsync("A");
+            truck.DeviceNo = "B";
+            await trucks.UpdateAsync(truck);
+
+            Assert.Equal(truck.Id, (await trucks.GetAsync("A")).Id);
+            await trucks.RemoveCacheAsync("A");
+            Assert.Null(await trucks.GetAsync("A"));
+            Assert.Equal(truck.Id, (await trucks.GetAsync("B")).Id);
+        }
+
+        [Fact]
+        public async Task Device_number_clashes_only_with_another_truck()
+        {
+            using var app = await StartAsync<TransporterEntityFrameworkCoreModule>();
+            var trucks = app.ServiceProvider.GetRequiredService<ITransporterTruckRepository>();
+            var truck = await trucks.InsertAsync(NewTruck("A"));
+
+            Assert.True(await trucks.CheckDeviceNoAsync(Guid.NewGuid(), "A"));
+            Assert.False(await trucks.CheckDeviceNoAsync(truck.Id, "A"));
+        }
+
+        [Fact]
+        public async Task Trip_loads_its_task_truck_and_start_point()
+        {
+            using var app = await StartAsync<TransporterEntityFrameworkCoreModule>();
+            var dbContext = app.ServiceProvider.GetRequiredService<TransporterDbContext>();
+            var time = new DateTime(2026, 12, 1, 8, 0, 0);
+            var task = new TransporterTask(Guid.NewGuid(), null, "Task", time, time.AddHours(8), 39.9, 116.3, 500, null);
+            var point = new TransporterPoint(Guid.NewGuid(), null, "Point", 39.9, 116.3, 100, null);
+            var truck = NewTruck("A");
+            dbContext.AddRange(task, point, truck, new TransporterTrip(Guid.NewGuid(), null, task.Id, truck.Id, "A", time, point.Id, 116.3, 39.9, time, 116.3, 39.9, false));
+            await dbContext.SaveChangesAsync();
+            dbContext.ChangeTracker.Clear();
+
+            var trip = await dbContext.TransporterTrips.Include(t => t.Task).Include(t => t.Truck).Include(t => t.Point).SingleAsync();
+            Assert.Equal("Task", trip.Task.Name);
+            Assert.Equal("Truck A", trip.Truck.Name);
+            Assert.Equal("Point", trip.Point.Name);
+        }
+
+        [Fact]
+        public void Table_prefix_set_before_the_model_is_built_is_on_every_table()
+        {
+            var prefix = TransporterDbProperties.DbTablePrefix;
+            TransporterDbProperties.DbTablePrefix = "Test";
+            try
+            {
+                var options = new DbContextOptionsBuilder<TransporterDbContext>().UseSqlite("Data Source=:memory:").EnableServiceProviderCaching(false).Options;
+                using var dbContext = new TransporterDbContext(options);
+                var entityTypes = dbContext.Model.GetEntityTypes().ToList();
+                Assert.Equal(7, entityTypes.Count);
+                Assert.All(entityTypes, e => Assert.Equal("Test" + e.ClrType.Name, e.GetTableName()));
+            }
+            finally
+            {
+                TransporterDbProperties.DbTablePrefix = prefix;
+            }
         }
     }
 }
