@@ -33,6 +33,8 @@ namespace Zalvotia.Ics.Transporter.EntityFrameworkCore
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {
             base.OnModelCreating(modelBuilder);
+            // TransporterData has no truck id of its own; the repository keeps it in this column.
+            modelBuilder.Entity<TransporterData>().Property<Guid>(TransporterDataRepository.TruckIdColumn);
             foreach (var entityType in modelBuilder.Model.GetEntityTypes())
             {
                 entityType.SetTableName(TransporterDbProperties.DbTablePrefix + entityType.ClrType.Name);
@@ -95,6 +97,34 @@ namespace Zalvotia.Ics.Transporter.EntityFrameworkCore
             return _dbContext.TransporterTrucks.AnyAsync(t => t.Id != id && t.DeviceNo == deviceNo);
         }
     }
+    public class TransporterDataRepository : ITransporterDataRepository
+    {
+        public const string TruckIdColumn = "TruckId";
+        private readonly TransporterDbContext _dbContext;
+
+        public TransporterDataRepository(TransporterDbContext dbContext)
+        {
+            _dbContext = dbContext;
+        }
+
+        public async Task<TransporterData> InsertAsync(Guid truckId, TransporterData entity)
+        {
+            _dbContext.TransporterDatas.Add(entity).Property(TruckIdColumn).CurrentValue = truckId;
+            await _dbContext.SaveChangesAsync();
+            return entity;
+        }
+
+        /// <summary>
+        /// Both bounds are inclusive; the fixes come in RecordTime order.
+        /// </summary>
+        public Task<List<TransporterData>> GetListAsync(Guid truckId, DateTime startTime, DateTime endTime)
+        {
+            return _dbContext.TransporterDatas.AsNoTracking()
+                .Where(d => EF.Property<Guid>(d, TruckIdColumn) == truckId && d.RecordTime >= startTime && d.RecordTime <= endTime)
+                .OrderBy(d => d.RecordTime)
+                .ToListAsync();
+        }
+    }
     /// <summary>
     /// Registers the repositories and the cache; the host registers TransporterDbContext with the
     /// database provider of its choice.
@@ -106,6 +136,7 @@ namespace Zalvotia.Ics.Transporter.EntityFrameworkCore
         {
             context.Services.AddMemoryCache();
             context.Services.AddTransient<ITransporterTruckRepository, TransporterTruckRepository>();
+            context.Services.AddTransient<ITransporterDataRepository, TransporterDataRepository>();
         }
     }
 }

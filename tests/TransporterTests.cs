@@ -123,5 +123,40 @@ namespace Zalvotia.Ics.Transporter.Tests
                 TransporterDbProperties.DbTablePrefix = prefix;
             }
         }
+
+        [Fact]
+        public async Task Fix_is_stored_and_read_back_with_every_field()
+        {
+            using var app = await StartAsync<TransporterEntityFrameworkCoreModule>();
+            var datas = app.ServiceProvider.GetRequiredService<ITransporterDataRepository>();
+            var truckId = Guid.NewGuid();
+            var taskId = Guid.NewGuid();
+            var fix = new TransporterData(Guid.NewGuid(), new DateTime(2026, 12, 1, 8, 0, 5), new DateTime(2026, 12, 1, 8, 0, 0), "A", 116.3, 39.9, 42.5, 270, 3.5, 2, 9, taskId);
+            await datas.InsertAsync(truckId, fix);
+
+            var read = Assert.Single(await datas.GetListAsync(truckId, fix.RecordTime, fix.RecordTime));
+            Assert.NotSame(fix, read);
+            Assert.Equal(
+                (fix.Id, fix.CreationTime, fix.RecordTime, "A", 116.3, 39.9, 42.5, 270, 3.5, 2, (byte)9, (Guid?)taskId),
+                (read.Id, read.CreationTime, read.RecordTime, read.DeviceNo, read.Lng, read.Lat, read.Speed, read.Direction, read.Accuracy, read.Hdop, read.GpsState, read.TaskId));
+        }
+
+        [Fact]
+        public async Task Fixes_are_listed_for_the_truck_within_inclusive_bounds_in_time_order()
+        {
+            using var app = await StartAsync<TransporterEntityFrameworkCoreModule>();
+            var datas = app.ServiceProvider.GetRequiredService<ITransporterDataRepository>();
+            var truckId = Guid.NewGuid();
+            var start = new DateTime(2026, 12, 1, 8, 0, 0);
+            foreach (var minute in new[] { 3, -1, 0, 2, 4 })
+            {
+                var time = start.AddMinutes(minute);
+                await datas.InsertAsync(truckId, new TransporterData(Guid.NewGuid(), time, time, "A", 116.3, 39.9, 40, 90, 5, 1, 8, null));
+            }
+            await datas.InsertAsync(Guid.NewGuid(), new TransporterData(Guid.NewGuid(), start, start.AddMinutes(1), "B", 116.3, 39.9, 40, 90, 5, 1, 8, null));
+
+            var times = (await datas.GetListAsync(truckId, start, start.AddMinutes(3))).Select(d => d.RecordTime);
+            Assert.Equal(new[] { start, start.AddMinutes(2), start.AddMinutes(3) }, times);
+        }
     }
 }
