@@ -15,9 +15,9 @@ namespace Zalvotia.Ics.Transporter.Tests
 {
     public class TransporterTests
     {
-        private static async Task<IAbpApplicationWithInternalServiceProvider> StartAsync<TModule>() where TModule : IAbpModule
+        private static async Task<IAbpApplicationWithInternalServiceProvider> StartAsync()
         {
-            var app = await AbpApplicationFactory.CreateAsync<TModule>(options =>
+            var app = await AbpApplicationFactory.CreateAsync<TransporterEntityFrameworkCoreModule>(options =>
             {
                 options.Configuration.CommandLineArgs = new[] { "--Abp:Telemetry:IsEnabled=false" };
                 options.Services.AddDbContext<TransporterDbContext>(db => db.UseSqlite("Data Source=:memory:"));
@@ -50,7 +50,7 @@ namespace Zalvotia.Ics.Transporter.Tests
         [Fact]
         public async Task Truck_is_resolved_by_device_number_and_unknown_number_gives_null()
         {
-            using var app = await StartAsync<TransporterEntityFrameworkCoreModule>();
+            using var app = await StartAsync();
             var trucks = app.ServiceProvider.GetRequiredService<ITransporterTruckRepository>();
             await trucks.InsertAsync(NewTruck("A"));
             var truck = await trucks.InsertAsync(NewTruck("B"));
@@ -62,7 +62,7 @@ namespace Zalvotia.Ics.Transporter.Tests
         [Fact]
         public async Task Changed_device_number_is_served_from_cache_until_removed()
         {
-            using var app = await StartAsync<TransporterEntityFrameworkCoreModule>();
+            using var app = await StartAsync();
             var trucks = app.ServiceProvider.GetRequiredService<ITransporterTruckRepository>();
             var truck = await trucks.InsertAsync(NewTruck("A"));
             await trucks.GetAsync("A");
@@ -78,7 +78,7 @@ namespace Zalvotia.Ics.Transporter.Tests
         [Fact]
         public async Task Device_number_clashes_only_with_another_truck()
         {
-            using var app = await StartAsync<TransporterEntityFrameworkCoreModule>();
+            using var app = await StartAsync();
             var trucks = app.ServiceProvider.GetRequiredService<ITransporterTruckRepository>();
             var truck = await trucks.InsertAsync(NewTruck("A"));
 
@@ -89,7 +89,7 @@ namespace Zalvotia.Ics.Transporter.Tests
         [Fact]
         public async Task Trip_loads_its_task_truck_and_start_point()
         {
-            using var app = await StartAsync<TransporterEntityFrameworkCoreModule>();
+            using var app = await StartAsync();
             var dbContext = app.ServiceProvider.GetRequiredService<TransporterDbContext>();
             var time = new DateTime(2026, 12, 1, 8, 0, 0);
             var task = new TransporterTask(Guid.NewGuid(), null, "Task", time, time.AddHours(8), 39.9, 116.3, 500, null);
@@ -127,7 +127,7 @@ namespace Zalvotia.Ics.Transporter.Tests
         [Fact]
         public async Task Fix_is_stored_and_read_back_with_every_field()
         {
-            using var app = await StartAsync<TransporterEntityFrameworkCoreModule>();
+            using var app = await StartAsync();
             var datas = app.ServiceProvider.GetRequiredService<ITransporterDataRepository>();
             var truckId = Guid.NewGuid();
             var taskId = Guid.NewGuid();
@@ -144,7 +144,7 @@ namespace Zalvotia.Ics.Transporter.Tests
         [Fact]
         public async Task Fixes_are_listed_for_the_truck_within_inclusive_bounds_in_time_order()
         {
-            using var app = await StartAsync<TransporterEntityFrameworkCoreModule>();
+            using var app = await StartAsync();
             var datas = app.ServiceProvider.GetRequiredService<ITransporterDataRepository>();
             var truckId = Guid.NewGuid();
             var start = new DateTime(2026, 12, 1, 8, 0, 0);
