@@ -17,9 +17,8 @@ using System.Threading.Tasks;
 namespace Zalvotia.Ics.Transporter
 {
     /// <summary>
-    /// Shared names and limits for the transporter tables; the length constants agree with the
-    /// MaxLength attributes on the entities (64 for device numbers and codes, 256 for names, 1024
-    /// for remarks).
+    /// Shared names and limits for the transporter tables; the entities' MaxLength attributes take
+    /// the length constants (codes and device numbers, names, remarks).
     /// </summary>
     public static class TransporterDbProperties
     {
@@ -77,7 +76,7 @@ namespace Zalvotia.Ics.Transporter.Records
         /// 设备唯一标识
         /// </summary>
         [Required]
-        [MaxLength(64)]
+        [MaxLength(TransporterDbProperties.MaxLength_Code)]
         public string DeviceNo { get; set; }
         /// <summary>
         /// 经度
@@ -183,7 +182,7 @@ namespace Zalvotia.Ics.Transporter.Records
         /// 设备唯一标识
         /// </summary>
         [Required]
-        [MaxLength(64)]
+        [MaxLength(TransporterDbProperties.MaxLength_Code)]
         public string DeviceNo { get; set; }
         /// <summary>
         /// 经度
@@ -289,7 +288,7 @@ namespace Zalvotia.Ics.Transporter.Records
         /// 设备唯一标识
         /// </summary>
         [Required]
-        [MaxLength(64)]
+        [MaxLength(TransporterDbProperties.MaxLength_Code)]
         public string DeviceNo { get; set; }
         /// <summary>
         /// 开始时间
@@ -385,7 +384,7 @@ namespace Zalvotia.Ics.Transporter.Infos
         /// 站点名称
         /// </summary>
         [Required]
-        [MaxLength(256)]
+        [MaxLength(TransporterDbProperties.MaxLength_Name)]
         public string Name { get; set; }
         /// <summary>
         /// 纬度
@@ -405,7 +404,7 @@ namespace Zalvotia.Ics.Transporter.Infos
         /// <summary>
         /// 备注
         /// </summary>
-        [MaxLength(1024)]
+        [MaxLength(TransporterDbProperties.MaxLength_Text)]
         public string Remark { get; set; }
         protected TransporterPoint()
         {
@@ -433,7 +432,7 @@ namespace Zalvotia.Ics.Transporter.Infos
         /// 任务名称
         /// </summary>
         [Required]
-        [MaxLength(256)]
+        [MaxLength(TransporterDbProperties.MaxLength_Name)]
         public string Name { get; set; }
         /// <summary>
         /// 开始时间
@@ -463,7 +462,7 @@ namespace Zalvotia.Ics.Transporter.Infos
         /// <summary>
         /// 备注
         /// </summary>
-        [MaxLength(1024)]
+        [MaxLength(TransporterDbProperties.MaxLength_Text)]
         public string Remark { get; set; }
         protected TransporterTask()
         {
@@ -491,23 +490,23 @@ namespace Zalvotia.Ics.Transporter.Infos
         /// 设备名称
         /// </summary>
         [Required]
-        [MaxLength(256)]
+        [MaxLength(TransporterDbProperties.MaxLength_Name)]
         public string Name { get; set; }
         /// <summary>
         /// 设备唯一标识
         /// </summary>
         [Required]
-        [MaxLength(64)]
+        [MaxLength(TransporterDbProperties.MaxLength_Code)]
         public string DeviceNo { get; set; }
         /// <summary>
         /// 司机
         /// </summary>
-        [MaxLength(256)]
+        [MaxLength(TransporterDbProperties.MaxLength_Name)]
         public string Driver { get; set; }
         /// <summary>
         /// 司机电话
         /// </summary>
-        [MaxLength(64)]
+        [MaxLength(TransporterDbProperties.MaxLength_Code)]
         public string DriverPhone { get; set; }
         /// <summary>
         /// 数据收集时间（单位：秒）
@@ -516,7 +515,7 @@ namespace Zalvotia.Ics.Transporter.Infos
         /// <summary>
         /// 备注
         /// </summary>
-        [MaxLength(1024)]
+        [MaxLength(TransporterDbProperties.MaxLength_Text)]
         public string Remark { get; set; }
         protected TransporterTruck()
         {
